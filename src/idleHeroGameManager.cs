@@ -749,6 +749,7 @@ public class idleHeroGameManager : MonoBehaviour
                                         for(int j=0; j < currHeroControllerArray.Length; j++)
                                         {
                                             PoolBoss.Despawn(currHeroControllerArray[j].transform);
+                                            currHeroList.Remove(currHeroControllerArray[j]);
                                         }                                        
                                     }                                  
                                 }
@@ -1435,7 +1436,7 @@ public class idleHeroGameManager : MonoBehaviour
         }
     }
 
-    public void showLevelResult(bool isSucceed)
+    public void showLevelResult(bool isWin)
     {
         // isWaitingForResult and an open result menu both make repeated win or loss reports do
         // nothing until creatLevel resets the flag.
@@ -1447,7 +1448,7 @@ public class idleHeroGameManager : MonoBehaviour
         {
             return;
         }
-        currLevelSucceed = isSucceed;
+        currLevelSucceed = isWin;
         isWaitingForResult = true;
         // Cancels any pending result menu so only the call invoked below shows it.
         CancelInvoke("showResultMenu");

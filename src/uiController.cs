@@ -453,6 +453,7 @@ public class UIController : MonoBehaviour
             // Progress is the share of enemies no longer counted by the running timers. For
             // example, 10 enemies with 4 timers left give 0.6.
             gamestateGrp.transform.Find("progressGrp/progrssBg").gameObject.GetComponent<EnergyBar>().ValueF = (float)(allEnemyNum - stg3DTime.time.getTimersCount()) / (float)allEnemyNum;
+            refreshFuryUI();
         }
         if (mainMunGrp.activeSelf)
         {
@@ -687,6 +688,9 @@ public class UIController : MonoBehaviour
     // 重置ui 用于重新开始
     public void resetUI()
     {
+        resultMenu.transform.Find("winGrp/continueButton").gameObject.SetActive(false);
+        gamestateGrp.transform.Find("bossInfor").gameObject.SetActive(false);
+        scratchEffect.SetActive(false);
     }
 
     // 展示设带你UI界面

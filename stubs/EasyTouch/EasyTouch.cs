@@ -1,0 +1,14 @@
+// Stand-in for EasyTouch (HedgehogTeam.EasyTouch): the types the game's Finger class derives from and uses.
+namespace HedgehogTeam.EasyTouch
+{
+    public class BaseFinger
+    {
+        public int fingerIndex;
+    }
+
+    public class EasyTouch
+    {
+        public enum GestureType { None }
+        public enum SwipeDirection { None }
+    }
+}
