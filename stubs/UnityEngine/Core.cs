@@ -414,7 +414,7 @@ namespace UnityEngine
             for (Type t = type; t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly) continue;
+                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly) continue;
                     if (StubType(t) || f.IsPublic || f.IsDefined(typeof(SerializeField))) yield return f;
                 }
         }
