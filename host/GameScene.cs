@@ -114,7 +114,7 @@ public static class GameScene
         gm.uiController = BuildUi(gm);
 
         // Inspector values
-        gm.basePower = 10f;
+        gm.basePower = 6f;
         gm.baseMaxPower = 30f;
         gm.basePowerUpdatePercent = 0.05f;
         gm.heroBaseBlood = 100;
@@ -188,7 +188,7 @@ public static class GameScene
             m.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
             m.GetComponent<BoxCollider>().size = new Vector3(1f, 1f, 1.6f);
             m.GetComponent<NavMeshAgent>().speed = 3.5f;
-            var body = Box("body", m.transform, new Vector3(0f, 0.5f, 0f), new Vector3(0.8f, 0.8f, 1.2f), "animalsBody", false, typeof(Rigidbody), typeof(MeshRenderer));
+            var body = Box("body", m.transform, new Vector3(0f, 0.6f, 0f), new Vector3(0.8f, 1f, 1.2f), "animalsBody", false, typeof(Rigidbody), typeof(MeshRenderer));
             Box("head", m.transform, new Vector3(0f, 0.8f, 0.8f), new Vector3(0.5f, 0.5f, 0.5f), "animalsHead", false, typeof(Rigidbody));
             if (type == ENEMY_TYPE.BOAR || type == ENEMY_TYPE.BOAR_2) Obj("CG", Obj("Boar", m.transform).transform);
             if (type == ENEMY_TYPE.TIGER || type == ENEMY_TYPE.TIGER_2) Obj("CG", Obj("TigerCasual", m.transform).transform);
