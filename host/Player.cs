@@ -170,6 +170,8 @@ public static class Player
             var grp = Game.sceneGrp.transform.Find("BaseTribeGrp/mergeArea/area" + squad.areaID + "/heroGrp");
             sb.AppendLine($"squad area{squad.areaID} type{squad.heroType} level{squad.heroAreaLevel} soldiers {grp.GetComponentsInChildren<idleHuntHeroController>().Length}");
         }
+        var hero = Game.currHero;
+        sb.AppendLine($"hero life {F(hero.attrib.currLife)} spears {hero.attrib.currSpearNum} charge {F(Ui.powerIcon.GetComponent<Image>().fillAmount)} z {F(hero.transform.position.z)}");
         foreach (var animal in Game.currMonsterList.Where(m => m.IsAlive()))
             sb.AppendLine($"animal {animal.enemyType} health {F(animal.currentHealth)}/{F(animal.startHealth)}");
         var panels = new[] { "mainMunGrp", "gamestateGrp", "fightStateGrp", "winGrp", "looseGrp", "newArmyMenu", "settingMenuObj", "shopMenuGrp", "tutorialUpdateGrp", "tutorialMergeGrp", "heroLevelInforGrp" }

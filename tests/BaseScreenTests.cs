@@ -117,7 +117,7 @@ public class BaseScreenTests : GameTest
     public void ASquadDroppedOnAnEmptyAreaMovesThere()
     {
         Ok(Player.Drag("area0", "area2"));
-        Assert.StartsWith("money 0 diamond 0 level 1-1 heroLevel 0 areas 3 fury 0\nsquad area2 type0 level1 soldiers 1\npanels", Player.Show());
+        Assert.StartsWith("money 0 diamond 0 level 1-1 heroLevel 0 areas 3 fury 0\nsquad area2 type0 level1 soldiers 1\nhero", Player.Show());
         var soldier = Assert.Single(Game.currHeroList);
         Assert.True(soldier.gameObject.activeInHierarchy);
         Assert.Equal(2, soldier.belongedToAreaID);
@@ -129,7 +129,7 @@ public class BaseScreenTests : GameTest
     {
         Game.addNewHero(Game.heroArmyConfigs[0].armyAttribs[0]);
         Ok(Player.Drag("area1", "area0"));
-        Assert.Contains("squad area0 type0 level2 soldiers 2\npanels", Player.Show());
+        Assert.Contains("squad area0 type0 level2 soldiers 2\nhero", Player.Show());
         Assert.Equal(2, Game.currHeroList.Count);
         Assert.All(Game.currHeroList, h => Assert.Equal(0, h.belongedToAreaID));
         Assert.True(Game.isTutorialFinished(0));

@@ -95,7 +95,7 @@ public class CallTests : GameTest
         Player.Frame();
         Assert.True(old == null);
         Assert.NotSame(old, Game);
-        Assert.StartsWith("money 42 diamond 0 level 1-1 heroLevel 0 areas 3 fury 0\nsquad area1 type0 level1 soldiers 1\npanels: mainMunGrp", Player.Show());
+        Assert.StartsWith("money 42 diamond 0 level 1-1 heroLevel 0 areas 3 fury 0\nsquad area1 type0 level1 soldiers 1\nhero life 100 spears 5 charge 0 z 20\npanels: mainMunGrp", Player.Show());
     }
 
     [Fact]

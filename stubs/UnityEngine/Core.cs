@@ -414,7 +414,9 @@ namespace UnityEngine
             for (Type t = type; t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
+#pragma warning disable SYSLIB0050
                     if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly) continue;
+#pragma warning restore SYSLIB0050
                     if (StubType(t) || f.IsPublic || f.IsDefined(typeof(SerializeField))) yield return f;
                 }
         }
