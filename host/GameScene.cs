@@ -64,7 +64,6 @@ public static class GameScene
         gm.bgmController = managerObj.AddComponent<AudioSource>();
         gm.gameAudioListerner = managerObj.AddComponent<AudioListener>();
         gm.bgmFightScene = new AudioClip();
-        gm.bgmController.clip = gm.bgmFightScene;
 
         // camera: looks down on the base; its tween stands for the move to the fight
         var cam = new GameObject("Main Camera", typeof(Camera), typeof(DOTweenAnimation));

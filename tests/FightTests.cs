@@ -52,17 +52,23 @@ public class FightTests : GameTest
         Assert.True(Canvas("gamestateGrp/bossInfor").activeSelf);
     }
 
+    /// <summary>Starts the fight and holds its first two animals at the given places.</summary>
+    static (idleHuntMonsterController, idleHuntMonsterController) TwoAnimalsAt(Vector3 first, Vector3 second)
+    {
+        StartFight();
+        Player.Wait(1.6f);
+        var animals = Game.currMonsterList.Take(2).ToArray();
+        animals[0].transform.position = first;
+        animals[1].transform.position = second;
+        animals[0].navMeshAgent.isStopped = animals[1].navMeshAgent.isStopped = true;
+        return (animals[0], animals[1]);
+    }
+
     [Fact]
     public void ATapMakesEverySquadThrowAtItsNearestAnimal()
     {
         Game.addNewHero(Game.heroArmyConfigs[1].armyAttribs[1]);
-        StartFight();
-        Player.Wait(1.6f);
-        var near = Game.currMonsterList[0];
-        var far = Game.currMonsterList[1];
-        near.transform.position = new Vector3(-4f, 0f, 24f);
-        far.transform.position = new Vector3(8f, 0f, 34f);
-        near.navMeshAgent.isStopped = far.navMeshAgent.isStopped = true;
+        var (near, far) = TwoAnimalsAt(new Vector3(-4f, 0f, 24f), new Vector3(8f, 0f, 34f));
         near.currentHealth = far.currentHealth = 1000f;
         Tap();
         Assert.True(Game.isReloading);
@@ -83,12 +89,7 @@ public class FightTests : GameTest
     {
         Game.addNewHero(Game.heroArmyConfigs[0].armyAttribs[0]);
         Game.addNewHero(Game.heroArmyConfigs[0].armyAttribs[0]);
-        StartFight();
-        Player.Wait(1.6f);
-        var left = Game.currMonsterList[0];
-        var right = Game.currMonsterList[1];
-        left.transform.position = new Vector3(-4f, 0f, 30f);
-        right.transform.position = new Vector3(4f, 0f, 30f);
+        var (left, right) = TwoAnimalsAt(new Vector3(-4f, 0f, 30f), new Vector3(4f, 0f, 30f));
         Game.getNearestMonster();
         Assert.Same(left.gameObject, Game.currHeroList.Single(h => h.belongedToAreaID == 0).currHeroAtkMonster);
         Assert.Same(left.gameObject, Game.currHeroList.Single(h => h.belongedToAreaID == 1).currHeroAtkMonster);

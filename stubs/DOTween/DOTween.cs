@@ -8,7 +8,7 @@ using UnityEngine.Events;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InExpo, OutExpo, InOutSine, OutBack }
+    public enum Ease { Linear, InExpo }
 
     public delegate void TweenCallback();
 

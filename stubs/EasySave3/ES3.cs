@@ -179,27 +179,10 @@ public abstract class ES3ComponentType : ES3Type
     }
 }
 
-public class ES3ArrayType : ES3Type
-{
-    readonly ES3Type elementType;
-    public ES3ArrayType(Type type, ES3Type elementType) : base(type) { this.elementType = elementType; }
-
-    public override void Write(object obj, ES3Writer writer) =>
-        writer.WritePrimitive(new JsonArray(((IEnumerable)obj).Cast<object>().Select(e => writer.Serialize(e, elementType)).ToArray()));
-
-    public override object Read<T>(ES3Reader reader)
-    {
-        var items = ES3ListType.ReadItems(reader, elementType);
-        var array = Array.CreateInstance(type.GetElementType(), items.Count);
-        for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
-        return array;
-    }
-}
-
 /// <summary>A List of a type that has an ES3Type; made when first asked for.</summary>
 public class ES3ListType : ES3Type
 {
-    readonly ES3Type elementType;
+    protected readonly ES3Type elementType;
     public ES3ListType(Type type, ES3Type elementType) : base(type) { this.elementType = elementType; }
 
     public override void Write(object obj, ES3Writer writer) =>
@@ -221,6 +204,19 @@ public class ES3ListType : ES3Type
             items.Add(reader.Read<object>(elementType));
         }
         return items;
+    }
+}
+
+public class ES3ArrayType : ES3ListType
+{
+    public ES3ArrayType(Type type, ES3Type elementType) : base(type, elementType) { }
+
+    public override object Read<T>(ES3Reader reader)
+    {
+        var items = ReadItems(reader, elementType);
+        var array = Array.CreateInstance(type.GetElementType(), items.Count);
+        for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
+        return array;
     }
 }
 

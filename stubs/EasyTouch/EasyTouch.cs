@@ -3,7 +3,6 @@ namespace HedgehogTeam.EasyTouch
 {
     public class BaseFinger
     {
-        public int fingerIndex;
     }
 
     public class EasyTouch

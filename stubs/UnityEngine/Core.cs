@@ -30,7 +30,6 @@ namespace UnityEngine
         public override bool Equals(object o) => ReferenceEquals(this, o) || (o is null && destroyed);
         public override int GetHashCode() => base.GetHashCode();
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object
         {
             var clone = (T)Cloner.Clone(original, parent);
@@ -70,9 +69,7 @@ namespace UnityEngine
         [NonSerialized] internal Transform _transform;
         [NonSerialized] internal bool _activeSelf = true;
         public string tag = "Untagged";
-        public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types)
         {
             this.name = name;
@@ -86,7 +83,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (_transform.parent is null || _transform.parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -115,7 +111,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type t) => components.FirstOrDefault(c => !c.destroyed && t.IsInstanceOfType(c));
         public T GetComponentInChildren<T>() => _transform.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => _transform.GetComponentsInChildren<T>();
         public T GetComponentInParent<T>() => _transform.GetComponentInParent<T>();
@@ -144,7 +139,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform _parent;
         [NonSerialized] internal List<Transform> children = new List<Transform>();
@@ -154,9 +149,6 @@ namespace UnityEngine
         public Vector3 localEulerAngles;
 
         public Transform parent { get => _parent; set => SetParent(value); }
-        public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public Vector3 lossyScale => _parent is null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
@@ -248,7 +240,6 @@ namespace UnityEngine
                 if (value) Engine.Wake(this); else if (awoken) Messages.Send(this, "OnDisable");
             }
         }
-        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -257,7 +248,6 @@ namespace UnityEngine
         public void InvokeRepeating(string method, float time, float repeatRate) => Engine.invokes.Add(new Engine.Invocation { target = this, method = method, time = Time.time + time, rate = repeatRate });
         public void CancelInvoke() => Engine.invokes.RemoveAll(i => ReferenceEquals(i.target, this));
         public void CancelInvoke(string method) => Engine.invokes.RemoveAll(i => ReferenceEquals(i.target, this) && i.method == method);
-        public bool IsInvoking(string method) => Engine.invokes.Any(i => ReferenceEquals(i.target, this) && i.method == method);
     }
 
     /// <summary>Calls Unity's message methods (private or public) by name, as Unity does.</summary>
@@ -507,7 +497,6 @@ namespace UnityEngine
         {
             var go = new GameObject(src.gameObject.name + (src.parent is null ? "(Clone)" : ""), src is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes);
             go.tag = src.gameObject.tag;
-            go.layer = src.gameObject.layer;
             go._activeSelf = src.gameObject.activeSelf;
             map[src.gameObject] = go;
             map[src] = go.transform;

@@ -91,8 +91,6 @@ namespace UnityEngine
     {
         public Collider collider;
         public Vector3 point;
-        public float distance;
-        public Transform transform => collider?.transform;
     }
 
     public class Collider : Behaviour
@@ -132,7 +130,7 @@ namespace UnityEngine
                 if (Intersect(ray, c.bounds, out float d) && d < best)
                 {
                     best = d;
-                    hit = new RaycastHit { collider = c, distance = d, point = ray.origin + ray.direction * d };
+                    hit = new RaycastHit { collider = c, point = ray.origin + ray.direction * d };
                 }
             }
             return hit.collider != null;
@@ -170,7 +168,6 @@ namespace UnityEngine
     {
         internal Dictionary<string, Color> colors = new Dictionary<string, Color>();
         public void SetColor(string name, Color value) => colors[name] = value;
-        public bool isEmpty => colors.Count == 0;
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : default;
     }
 
@@ -180,7 +177,6 @@ namespace UnityEngine
         [NonSerialized] Dictionary<string, Color> block = new Dictionary<string, Color>();
         public void GetPropertyBlock(MaterialPropertyBlock dest) => dest.colors = new Dictionary<string, Color>(block);
         public void SetPropertyBlock(MaterialPropertyBlock src) => block = new Dictionary<string, Color>(src.colors);
-        public bool HasPropertyBlock() => block.Count > 0;
     }
 
     public class MeshRenderer : Renderer { }
@@ -219,7 +215,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Pause() => isPlaying = false;
