@@ -32,7 +32,6 @@ namespace DarkTonic.CoreGameKit
             {
                 if (holder == null)
                 {
-                    Clear();
                     holder = new GameObject("PoolBoss");
                     holder.SetActive(false);
                 }

@@ -289,6 +289,7 @@ namespace UnityEngine
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         /// <summary>Per-frame work of other stand-ins (tweens, agents), run after Update.</summary>
         public static readonly List<Action> frameHooks = new List<Action>();
+        /// <summary>Run when the scene is torn down: the other stand-ins drop what belonged to it.</summary>
         public static readonly List<Action> resetHooks = new List<Action>();
         /// <summary>While true, new components get no messages (the host builds the scene, then calls Awaken).</summary>
         public static bool building;
@@ -305,7 +306,6 @@ namespace UnityEngine
             Time.time = 0f;
             Time.deltaTime = 0f;
             Input.Clear();
-            foreach (var h in resetHooks) h();
         }
 
         /// <summary>Destroys every object without messages, as a scene unload.</summary>
@@ -315,6 +315,7 @@ namespace UnityEngine
             foreach (var go in objects.Where(o => o.transform.parent is null).ToList()) Object.Destroy(go);
             objects.Clear();
             invokes.Clear();
+            foreach (var h in resetHooks) h();
             tearingDown = false;
         }
 
