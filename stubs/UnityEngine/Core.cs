@@ -113,7 +113,6 @@ namespace UnityEngine
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
         public T GetComponentInChildren<T>() => _transform.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => _transform.GetComponentsInChildren<T>();
-        public T GetComponentInParent<T>() => _transform.GetComponentInParent<T>();
     }
 
     public class Component : Object
@@ -125,7 +124,7 @@ namespace UnityEngine
         public override string name { get => _gameObject.name; set => _gameObject.name = value; }
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>() => transform.ActiveSelfAndDescendants().SelectMany(t => t.gameObject.components).Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
+        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => transform.ActiveSelfAndDescendants().SelectMany(t => t.gameObject.components).Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInParent<T>()
         {
@@ -148,7 +147,7 @@ namespace UnityEngine
         public Quaternion rotation = Quaternion.identity;
         public Vector3 localEulerAngles;
 
-        public Transform parent { get => _parent; set => SetParent(value); }
+        public Transform parent => _parent;
 
         public Vector3 lossyScale => _parent is null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
