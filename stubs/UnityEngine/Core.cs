@@ -300,7 +300,6 @@ namespace UnityEngine
         {
             TearDown();
             behaviours.Clear();
-            invokes.Clear();
             touching.Clear();
             Time.time = 0f;
             Time.deltaTime = 0f;
@@ -485,7 +484,7 @@ namespace UnityEngine
             Engine.building = true;
             GameObject copy = CloneTree(src.transform, map);
             foreach (var pair in map.ToList())
-                if (pair.Key is Component c && !(c is Transform)) Serialization.CopyFields(c, pair.Value, map);
+                if (pair.Key is Component c) Serialization.CopyFields(c, pair.Value, map);
             Engine.building = wasBuilding;
             copy.transform.SetParent(parent, false);
             if (parent is null) copy.transform.localPosition = src.transform.position;
@@ -500,11 +499,6 @@ namespace UnityEngine
             go._activeSelf = src.gameObject.activeSelf;
             map[src.gameObject] = go;
             map[src] = go.transform;
-            go.transform.localPosition = src.localPosition;
-            go.transform.localScale = src.localScale;
-            go.transform.rotation = src.rotation;
-            go.transform.localEulerAngles = src.localEulerAngles;
-            if (src is RectTransform rs) { var rt = (RectTransform)go.transform; rt.anchoredPosition = rs.anchoredPosition; rt.sizeDelta = rs.sizeDelta; }
             foreach (var c in src.gameObject.components)
             {
                 if (c is Transform || c.destroyed) continue;
