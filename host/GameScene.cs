@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tactical;
 using DG.Tweening;
+using DG.Tweening.Core;
 using EnergyBarToolkit;
 using TextFx;
 using TMPro;
@@ -302,9 +303,16 @@ public static class GameScene
         Label("diamondNum", Ui("diamondTxtGrp", state).transform).AddComponent<DOTweenAnimation>();
         var power = Ui("powerGrp", state).transform;
         Ui("Des", power);
+        // the arrow sweeps from beyond one orange band to beyond the other and back, a second a sweep
         var arrow = Ui("arrow", power, typeof(DOTweenAnimation));
-        arrow.GetComponent<DOTweenAnimation>().loops = -1;
-        arrow.GetComponent<DOTweenAnimation>().autoPlay = true;
+        ((RectTransform)arrow.transform).anchoredPosition = new Vector2(-180f, 0f);
+        var sweep = arrow.GetComponent<DOTweenAnimation>();
+        sweep.animationType = DOTweenAnimationType.Move;
+        sweep.endValueV3 = new Vector3(180f, 0f, 0f);
+        sweep.duration = 1f;
+        sweep.loops = -1;
+        sweep.loopType = LoopType.Yoyo;
+        sweep.autoPlay = true;
         ((RectTransform)Ui("red", power).transform).sizeDelta = new Vector2(100f, 20f);
         ((RectTransform)Ui("orange1", power).transform).sizeDelta = new Vector2(80f, 20f);
         Hidden(Ui("PerfectInfor", power));

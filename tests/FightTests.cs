@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using BehaviorDesigner.Runtime.Tactical;
 using TMPro;
@@ -70,6 +71,7 @@ public class FightTests : GameTest
         Game.addNewHero(Game.heroArmyConfigs[1].armyAttribs[1]);
         var (near, far) = TwoAnimalsAt(new Vector3(-4f, 0f, 24f), new Vector3(8f, 0f, 34f));
         near.currentHealth = far.currentHealth = 1000f;
+        ArrowAt(0f);
         Tap();
         Assert.True(Game.isReloading);
         Assert.Equal(3f, Game.currPowerMultiNum);
@@ -96,6 +98,30 @@ public class FightTests : GameTest
         Assert.Same(right.gameObject, Game.currHeroList.Single(h => h.belongedToAreaID == 2).currHeroAtkMonster);
     }
 
+    static RectTransform Arrow => (RectTransform)Canvas("gamestateGrp/powerGrp/arrow").transform;
+
+    static void ArrowAt(float x) => Arrow.anchoredPosition = new Vector2(x, 0f);
+
+    [Fact]
+    public void TheArrowSweepsStopsAtATapAndStartsOverAfterTheReload()
+    {
+        StartFight();
+        Tap();
+        var multipliers = new List<float>();
+        foreach (float delay in new[] { 0.5f, 0.3f })
+        {
+            Vector2 stopped = Arrow.anchoredPosition;
+            Player.Wait(1f);
+            Assert.Equal(stopped, Arrow.anchoredPosition);
+            while (Game.isReloading) Player.Frame();
+            Assert.Equal(-180f, Arrow.anchoredPosition.x);
+            Player.Wait(delay);
+            Tap();
+            multipliers.Add(Game.currPowerMultiNum);
+        }
+        Assert.Equal(new[] { 3f, 2f }, multipliers);
+    }
+
     [Theory]
     [InlineData(0f, 3f, "PerfectInfor")]
     [InlineData(-49f, 3f, "PerfectInfor")]
@@ -105,7 +131,7 @@ public class FightTests : GameTest
     public void TheArrowsPlaceSetsTheMultiplier(float x, float multiplier, string shown)
     {
         StartFight();
-        ((RectTransform)Canvas("gamestateGrp/powerGrp/arrow").transform).anchoredPosition = new Vector2(x, 0f);
+        ArrowAt(x);
         Tap();
         Assert.Equal(multiplier, Game.currPowerMultiNum);
         Assert.True(Canvas("gamestateGrp/powerGrp/" + shown).activeSelf);
@@ -115,8 +141,9 @@ public class FightTests : GameTest
     public void TapsWhileReloadingOrWaitingForTheResultDoNothing()
     {
         StartFight();
+        ArrowAt(0f);
         Tap();
-        ((RectTransform)Canvas("gamestateGrp/powerGrp/arrow").transform).anchoredPosition = new Vector2(300f, 0f);
+        ArrowAt(300f);
         Tap();
         Assert.Equal(3f, Game.currPowerMultiNum);
         Player.Wait(1.8f);

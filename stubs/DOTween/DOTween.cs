@@ -3,12 +3,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DG.Tweening.Core;
 using UnityEngine;
 using UnityEngine.Events;
 
 namespace DG.Tweening
 {
     public enum Ease { Linear, InExpo }
+
+    public enum LoopType { Restart, Yoyo }
 
     public delegate void TweenCallback();
 
@@ -128,11 +131,15 @@ namespace DG.Tweening
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target);
     }
 
-    /// <summary>DOTween Pro's animation component: plays a tween of duration and loops; it moves nothing here.</summary>
+    /// <summary>DOTween Pro's animation component: plays a tween of duration and loops. Of its animation
+    /// types only Move is here, which moves a RectTransform's anchoredPosition to endValueV3.</summary>
     public class DOTweenAnimation : MonoBehaviour
     {
+        public DOTweenAnimationType animationType;
+        public Vector3 endValueV3;
         public float duration = 1f;
         public int loops = 1;
+        public LoopType loopType;
         public bool autoPlay;
         [NonSerialized] public UnityEvent onComplete = new UnityEvent();
         [NonSerialized] public Tween tween;
@@ -143,6 +150,11 @@ namespace DG.Tweening
         {
             DOTween.Init();
             tween = new Tween { target = this, duration = duration, loops = loops, playing = autoPlay, onComplete = () => onComplete.Invoke() };
+            if (animationType != DOTweenAnimationType.Move) return;
+            var rect = (RectTransform)transform;
+            Vector3 from = rect.anchoredPosition, to = endValueV3;
+            var tw = tween;
+            tw.apply = p => rect.anchoredPosition = from + (to - from) * (loopType == LoopType.Yoyo && tw.loopsDone % 2 == 1 ? 1f - p : p);
         }
 
         public void DOPlay()
@@ -156,6 +168,7 @@ namespace DG.Tweening
         {
             if (tween == null) CreateTween();
             tween.Restart();
+            tween.apply?.Invoke(0f);
         }
 
         public void DOPause()
@@ -163,4 +176,9 @@ namespace DG.Tweening
             if (tween != null) tween.playing = false;
         }
     }
+}
+
+namespace DG.Tweening.Core
+{
+    public enum DOTweenAnimationType { None, Move }
 }
