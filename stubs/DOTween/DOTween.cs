@@ -19,12 +19,12 @@ namespace DG.Tweening
     {
         internal object target;
         internal float duration, delay, elapsed;
-        internal bool relative, speedBased, playing = true, killed;
+        internal bool relative, speedBased, playing = true, killed, yoyo;
         internal int loops = 1, loopsDone;
         internal TweenCallback onComplete;
         /// <summary>Called once when the tween starts after its delay (reads the start value).</summary>
         internal Action begin;
-        /// <summary>Applies progress 0..1.</summary>
+        /// <summary>Applies progress 0..1 (backwards on every other loop of a yoyo).</summary>
         internal Action<float> apply;
         internal Func<float> speedDistance;
         bool begun;
@@ -43,7 +43,7 @@ namespace DG.Tweening
                 if (speedBased && speedDistance != null) duration = duration > 0f ? speedDistance() / duration : 0f;
             }
             float t = duration <= 0f ? 1f : Math.Min(1f, (elapsed - delay) / duration);
-            apply?.Invoke(t);
+            apply?.Invoke(yoyo && loopsDone % 2 == 1 ? 1f - t : t);
             if (t < 1f) return;
             loopsDone++;
             if (loops < 0 || loopsDone < loops) { elapsed = delay; return; }
@@ -149,12 +149,11 @@ namespace DG.Tweening
         void CreateTween()
         {
             DOTween.Init();
-            tween = new Tween { target = this, duration = duration, loops = loops, playing = autoPlay, onComplete = () => onComplete.Invoke() };
+            tween = new Tween { target = this, duration = duration, loops = loops, yoyo = loopType == LoopType.Yoyo, playing = autoPlay, onComplete = () => onComplete.Invoke() };
             if (animationType != DOTweenAnimationType.Move) return;
             var rect = (RectTransform)transform;
             Vector3 from = rect.anchoredPosition, to = endValueV3;
-            var tw = tween;
-            tw.apply = p => rect.anchoredPosition = from + (to - from) * (loopType == LoopType.Yoyo && tw.loopsDone % 2 == 1 ? 1f - p : p);
+            tween.apply = p => rect.anchoredPosition = from + (to - from) * p;
         }
 
         public void DOPlay()
