@@ -30,6 +30,7 @@ public class heroController : MonoBehaviour
     public bool isRunbacking;
 
     public bool isReachEnd;
+    public string reachedEndTag;
 
     public Vector3 heroForwardOriPos;
     public Vector3 heroBackOriPos;
@@ -214,12 +215,12 @@ public class heroController : MonoBehaviour
 
     private void OnTriggerEnter(Collider c)
     {
-        // Once either end is reached, isReachEnd is never reset here, so forwardStart and
-        // backwardStart return early from then on.
+        // At either end the run stops, and from there the hero only runs the other way.
         if (c.gameObject.tag == "frontEnd" || c.gameObject.tag == "backEnd")
         {
 
             isReachEnd = true;
+            reachedEndTag = c.gameObject.tag;
             backwardStop();
             forwardStop();
 
@@ -232,10 +233,11 @@ public class heroController : MonoBehaviour
         // Stops any running move tween first, so the old move and the new one never blend.
         DOTween.Kill(transform);
         float tweenTime = attrib.runSpeed;
-        if (isReachEnd)
+        if (isReachEnd && reachedEndTag == "frontEnd")
         {
             return;
         }
+        isReachEnd = false;
         // Moves a far distance at runSpeed units per second until a stop call or an end trigger
         // kills the tween.
         transform.DOBlendableMoveBy(new Vector3(0, 0, -999), tweenTime).SetSpeedBased();
@@ -271,10 +273,11 @@ public class heroController : MonoBehaviour
         float tweenTime = attrib.runSpeed;
 
 
-        if (isReachEnd)
+        if (isReachEnd && reachedEndTag == "backEnd")
         {
             return;
         }
+        isReachEnd = false;
         transform.DOBlendableMoveBy(new Vector3(0, 0, 999), tweenTime).SetSpeedBased();
 
         heroAnimatior.SetBool("attackThrow", false);

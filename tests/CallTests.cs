@@ -23,6 +23,16 @@ public class CallTests : GameTest
         Player.Wait(0.2f);
         Assert.False(animal.dizzyEffect.activeSelf);
         Assert.True(animal.transform.position.z < z);
+        var other = Game.currMonsterList[1];
+        other.dizzyStart();
+        other.Damage(1000f);
+        Player.Wait(2.5f);
+        Assert.True(other.animator.GetBool("isDead"));
+        Assert.False(other.animator.GetBool("isRunning"));
+        Game.showLevelResult(false);
+        Player.Wait(2.1f);
+        Assert.False(animal.gameObject.activeSelf);
+        Assert.False(animal.navMeshAgent.isStopped);
     }
 
     [Fact]

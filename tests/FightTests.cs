@@ -170,6 +170,10 @@ public class FightTests : GameTest
         Assert.Contains("panels: mainMunGrp", shown);
         Ok(Player.Click("startButton"));
         Player.Wait(1.2f);
+        var reused = WaitForAnimal();
+        float z = reused.transform.position.z;
+        Player.Wait(0.5f);
+        Assert.True(reused.transform.position.z < z);
         for (int i = 0; i < 30 && !Ui.resultMenu.activeSelf; i++)
         {
             Tap();

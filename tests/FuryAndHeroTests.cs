@@ -158,6 +158,14 @@ public class FuryAndHeroTests : GameTest
         Assert.True(Game.currHero.isReachEnd);
         Assert.Equal(9f, hero.position.z, 0);
         Assert.False(Game.currHero.heroAnimatior.GetBool("forwardRun"));
+        Ok(Player.Press("runForwardButton", false));
+        Ok(Player.Press("runForwardButton", true));
+        Player.Wait(0.5f);
+        Assert.Equal(9f, hero.position.z, 0);
+        Ok(Player.Press("runForwardButton", false));
+        Ok(Player.Press("runBackButton", true));
+        Player.Wait(1f);
+        Assert.Equal(14f, hero.position.z, 0);
     }
 
     [Fact]

@@ -146,6 +146,8 @@ public class idleHuntMonsterController : MonoBehaviour, IDamageable
 		currDestinationPos = new Vector3(base.transform.position.x, idleHeroGameManager.Instance.mapCenter.position.y, idleHeroGameManager.Instance.mapCenter.position.z);
 		if (navMeshAgent != null && base.gameObject.activeSelf)
 		{
+			// A pooled animal may come back with the stop from its death or stun.
+			navMeshAgent.isStopped = false;
 			navMeshAgent.SetDestination(currDestinationPos);
 		}
 	}
@@ -219,9 +221,11 @@ public class idleHuntMonsterController : MonoBehaviour, IDamageable
 	{
 		CancelInvoke("dizzyEnd");
 		dizzyEffect.SetActive(value: false);
-		runStart();
+		isDizzy = false;
+		// An animal killed while stunned stays dead.
 		if (currentHealth > 0f && navMeshAgent != null)
 		{
+			runStart();
 			navMeshAgent.isStopped = false;
 			navMeshAgent.SetDestination(currDestinationPos);
 		}
