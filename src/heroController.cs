@@ -339,8 +339,8 @@ public class heroController : MonoBehaviour
     {
         heroAnimatior.SetBool("revive", false);
         // The maximum is exclusive for ints, so this picks die1, die2 or die3.
-        int randomIdle = Random.Range(1, 4);
-        heroAnimatior.Play("die" + randomIdle.ToString());
+        int randomDie = Random.Range(1, 4);
+        heroAnimatior.Play("die" + randomDie.ToString());
 
         // Reports the level as lost.
         idleHeroGameManager.Instance.showLevelResult(false);

@@ -1000,23 +1000,21 @@ public class idleHeroGameManager : MonoBehaviour
         }
         else if (step == 1)
         {
-            int minDistance = 6;
-            int maxDistance = 2;
-            Vector3 aa2 = monsterSpawenGrp.transform.Find("spawnPosGrp/pos" + minDistance.ToString()).position;
-            Vector3 aa3 = monsterSpawenGrp.transform.Find("spawnPosGrp/pos" + maxDistance.ToString()).position;
+            Vector3 pos6 = monsterSpawenGrp.transform.Find("spawnPosGrp/pos6").position;
+            Vector3 pos2 = monsterSpawenGrp.transform.Find("spawnPosGrp/pos2").position;
             Vector3 posSelected = monsterSpawenGrp.transform.Find("spawnPosGrp/pos1").position;
 
             float posRandom = UnityEngine.Random.Range(0f, 1f);
             // Picks a point up to 95% of the way from pos1 toward pos2 or pos6, each side at even
             // odds.
-            float targetSete = UnityEngine.Random.Range(0, 0.95f);
+            float targetRate = UnityEngine.Random.Range(0, 0.95f);
             if (posRandom < 0.5f)
             {
-                posSelected = posSelected + (aa3 - posSelected) * targetSete;
+                posSelected = posSelected + (pos2 - posSelected) * targetRate;
             }
             else
             {
-                posSelected = posSelected + (aa2 - posSelected) * targetSete;
+                posSelected = posSelected + (pos6 - posSelected) * targetRate;
             }
 
             Transform spiderTran = PoolBoss.Spawn(monsterPrefabs[0].transform, posSelected, monsterPrefabs[0].transform.rotation);

@@ -128,14 +128,14 @@ public class idleHuntMonsterController : MonoBehaviour, IDamageable
 		isBoss = false;
 		// Projectiles stuck to this body are unparented before despawning, so they are not
 		// disabled together with the pooled animal.
-		Bullets[] componentsInChildren = GetComponentsInChildren<Bullets>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Bullets[] stuckBullets = GetComponentsInChildren<Bullets>();
+		for (int i = 0; i < stuckBullets.Length; i++)
 		{
-			if (idleHeroGameManager.Instance.spearList.Contains(componentsInChildren[i].transform))
+			if (idleHeroGameManager.Instance.spearList.Contains(stuckBullets[i].transform))
 			{
-				componentsInChildren[i].transform.SetParent(null);
-				PoolBoss.Despawn(componentsInChildren[i].transform);
-				idleHeroGameManager.Instance.spearList.Remove(componentsInChildren[i].transform);
+				stuckBullets[i].transform.SetParent(null);
+				PoolBoss.Despawn(stuckBullets[i].transform);
+				idleHeroGameManager.Instance.spearList.Remove(stuckBullets[i].transform);
 			}
 		}
 		runstop();
@@ -304,12 +304,11 @@ public class idleHuntMonsterController : MonoBehaviour, IDamageable
 	{
 		float heightOffset = 1.2f;
 		Vector3 spawnPos = new Vector3(base.transform.position.x, base.transform.position.y + heightOffset, base.transform.position.z);
-		Transform transform = null;
 		// isHead has to be above 1 to use the critical text; Damage always passes 0, so the normal
 		// text is used.
-		transform = ((!(isHead > 1f)) ? PoolBoss.Spawn(idleHeroGameManager.Instance.monsterDmgNormalTxtEffect, spawnPos, idleHeroGameManager.Instance.monsterDmgNormalTxtEffect.rotation) : PoolBoss.Spawn(idleHeroGameManager.Instance.monsterDmgCriticalTxtEffect, spawnPos, idleHeroGameManager.Instance.monsterDmgCriticalTxtEffect.rotation));
-		transform.position = spawnPos;
-		transform.gameObject.GetComponent<TextMeshPro>().text = $"{num:N2}";
+		Transform txtEffect = ((!(isHead > 1f)) ? PoolBoss.Spawn(idleHeroGameManager.Instance.monsterDmgNormalTxtEffect, spawnPos, idleHeroGameManager.Instance.monsterDmgNormalTxtEffect.rotation) : PoolBoss.Spawn(idleHeroGameManager.Instance.monsterDmgCriticalTxtEffect, spawnPos, idleHeroGameManager.Instance.monsterDmgCriticalTxtEffect.rotation));
+		txtEffect.position = spawnPos;
+		txtEffect.gameObject.GetComponent<TextMeshPro>().text = $"{num:N2}";
 	}
 
 	public bool IsAlive()
@@ -335,9 +334,9 @@ public class idleHuntMonsterController : MonoBehaviour, IDamageable
 			GetComponent<NavMeshAgent>().ResetPath();
 			GetComponent<NavMeshAgent>().isStopped = true;
 		}
-		Transform transform = PoolBoss.Spawn(idleHeroGameManager.Instance.rabbitConinBlastPrefab.transform, base.transform.position, idleHeroGameManager.Instance.rabbitConinBlastPrefab.transform.rotation);
-		transform.position = new Vector3(transform.position.x, transform.position.y + GetComponent<BoxCollider>().bounds.size.y / 2f, transform.position.z);
-		transform.localEulerAngles = Vector3.zero;
+		Transform coinBlast = PoolBoss.Spawn(idleHeroGameManager.Instance.rabbitConinBlastPrefab.transform, base.transform.position, idleHeroGameManager.Instance.rabbitConinBlastPrefab.transform.rotation);
+		coinBlast.position = new Vector3(coinBlast.position.x, coinBlast.position.y + GetComponent<BoxCollider>().bounds.size.y / 2f, coinBlast.position.z);
+		coinBlast.localEulerAngles = Vector3.zero;
 		// The animal has to be removed from currMonsterList before judgeAllMonsterDeath is asked.
 		if (idleHeroGameManager.Instance.currMonsterList.Contains(this))
 		{
