@@ -232,7 +232,6 @@ public class heroController : MonoBehaviour
 
         // Stops any running move tween first, so the old move and the new one never blend.
         DOTween.Kill(transform);
-        float tweenTime = attrib.runSpeed;
         if (isReachEnd && reachedEndTag == "frontEnd")
         {
             return;
@@ -240,7 +239,7 @@ public class heroController : MonoBehaviour
         isReachEnd = false;
         // Moves a far distance at runSpeed units per second until a stop call or an end trigger
         // kills the tween.
-        transform.DOBlendableMoveBy(new Vector3(0, 0, -999), tweenTime).SetSpeedBased();
+        transform.DOBlendableMoveBy(new Vector3(0, 0, -999), attrib.runSpeed).SetSpeedBased();
 
         heroAnimatior.SetBool("attackThrow", false);
         heroAnimatior.SetBool("forwardRun", true);
@@ -270,15 +269,12 @@ public class heroController : MonoBehaviour
     {
         DOTween.Kill(transform);
 
-        float tweenTime = attrib.runSpeed;
-
-
         if (isReachEnd && reachedEndTag == "backEnd")
         {
             return;
         }
         isReachEnd = false;
-        transform.DOBlendableMoveBy(new Vector3(0, 0, 999), tweenTime).SetSpeedBased();
+        transform.DOBlendableMoveBy(new Vector3(0, 0, 999), attrib.runSpeed).SetSpeedBased();
 
         heroAnimatior.SetBool("attackThrow", false);
         heroAnimatior.SetBool("backRun", true);

@@ -452,7 +452,7 @@ public class UIController : MonoBehaviour
             int allEnemyNum = idleHeroGameManager.Instance.levelConfigs[idleHeroGameManager.Instance.gameStutasData.gameData.gameLevel - 1].subLevelConfigs[idleHeroGameManager.Instance.gameStutasData.gameData.gameSubLevel - 1].enemyConfigs.Length + idleHeroGameManager.Instance.levelConfigs[idleHeroGameManager.Instance.gameStutasData.gameData.gameLevel - 1].subLevelConfigs[idleHeroGameManager.Instance.gameStutasData.gameData.gameSubLevel - 1].bossEnemyConfigs.Length;
             // Progress is the share of enemies no longer counted by the running timers. For
             // example, 10 enemies with 4 timers left give 0.6.
-            gamestateGrp.transform.Find("progressGrp/progrssBg").gameObject.GetComponent<EnergyBar>().ValueF = (float)(allEnemyNum - stg3DTime.time.getTimersCount()) / (float)allEnemyNum;
+            gamestateGrp.transform.Find("progressGrp/progrssBg").gameObject.GetComponent<EnergyBar>().ValueF = (float)(allEnemyNum - stg3DTime.time.getTimersCount()) / allEnemyNum;
             refreshFuryUI();
         }
         if (mainMunGrp.activeSelf)
@@ -518,8 +518,7 @@ public class UIController : MonoBehaviour
     // 游戏界面升级和购买按钮
     public void clickUpdateBtn(int index)
     {
-        int Money = 0;
-        Money = idleHeroGameManager.Instance.currLevelUpMoney(index);
+        int Money = idleHeroGameManager.Instance.currLevelUpMoney(index);
         if (index == 0)
         {
             // These are the same conditions that colour the buttons in refreshGameStatusUI,

@@ -62,7 +62,7 @@ public class idleHuntHeroController : MonoBehaviour, IAttackAgent
 	{
 		// Starting one delay in the past lets CanAttack pass on the very first frame once
 		// Time.time is above zero.
-		lastAttackTime = 0f - repeatAttackDelay;
+		lastAttackTime = -repeatAttackDelay;
 		_propBlock = new MaterialPropertyBlock();
 		_Ori_propBlock = new MaterialPropertyBlock();
 	}
@@ -175,10 +175,9 @@ public class idleHuntHeroController : MonoBehaviour, IAttackAgent
 
 	public void Damage(float amount)
 	{
-		float damage = amount;
 		// Life is clamped at zero, so deadStart runs each time Damage is called while life stays
 		// at zero.
-		attrib.currLife = Mathf.Max(attrib.currLife - damage, 0f);
+		attrib.currLife = Mathf.Max(attrib.currLife - amount, 0f);
 		if (attrib.currLife == 0f)
 		{
 			deadStart();
@@ -259,7 +258,7 @@ public class idleHuntHeroController : MonoBehaviour, IAttackAgent
 	public void startShotSpear()
 	{
 		// The target can be lost during the wind-up, in which case nothing is spawned.
-		if (!(currHeroAtkMonster != null))
+		if (currHeroAtkMonster == null)
 		{
 			return;
 		}
@@ -302,7 +301,7 @@ public class idleHuntHeroController : MonoBehaviour, IAttackAgent
 		// The per-shot damage is the level's Atk divided by the level, times the power multiplier.
 		// For example Atk 30 at level 3 with multiplier 2 gives 2 * 30 / 3 = 20. heroLevel must be
 		// 1 or more, or the index and the division fail.
-		currSpear.gameObject.GetComponent<Bullets>().startSpearFly(hitPointPos, idleHeroGameManager.Instance.currPowerMultiNum * idleHeroGameManager.Instance.heroArmyConfigs[(int)attrib.type].armyAttribs[heroLevel - 1].Atk / (float)heroLevel, moveToRabbitTra);
+		currSpear.gameObject.GetComponent<Bullets>().startSpearFly(hitPointPos, idleHeroGameManager.Instance.currPowerMultiNum * idleHeroGameManager.Instance.heroArmyConfigs[(int)attrib.type].armyAttribs[heroLevel - 1].Atk / heroLevel, moveToRabbitTra);
 		handSpear.SetActive(value: false);
 		// Shots are recorded in spearList so the monsters and the level end can despawn any that
 		// are stuck to bodies.

@@ -210,7 +210,7 @@ public class idleHuntMonsterController : MonoBehaviour, IDamageable
 		isDizzy = true;
 		// The stun grows by 2% per dizzy level. For example a base of 2 seconds at level 5 gives 2
 		// * 1100 / 1000 = 2.2 seconds.
-		float time = baseDizzyTime * (1000f + (float)idleHeroGameManager.Instance.gameStutasData.gameData.dizzyLevel * 20f) / 1000f;
+		float time = baseDizzyTime * (1000f + idleHeroGameManager.Instance.gameStutasData.gameData.dizzyLevel * 20f) / 1000f;
 		Invoke("dizzyEnd", time);
 		// A very high acceleration makes the agent stop almost at once; dizzyEnd and OnDisable
 		// restore the stored value.
@@ -274,8 +274,7 @@ public class idleHuntMonsterController : MonoBehaviour, IDamageable
 		// Once health reaches zero, further hits are ignored, so dead runs only once.
 		if (currentHealth != 0f)
 		{
-			float damage = amount;
-			currentHealth = Mathf.Max(currentHealth - damage, 0f);
+			currentHealth = Mathf.Max(currentHealth - amount, 0f);
 			spawnTxtEffect(amount, 0f);
 			if (!idleHeroGameManager.Instance.isFuryStart)
 			{
