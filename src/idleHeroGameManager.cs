@@ -227,7 +227,7 @@ public class idleHeroGameManager : MonoBehaviour
         rabbitRunDistDic = new Dictionary<float, idleHuntMonsterController>();
         rabbitRunDistList = new List<float>();
         levelShowMonsterAtrribDic = new Dictionary<int, enemyConfig>();
-        nearestMonstersArray = new GameObject[15];
+        nearestMonstersArray = new GameObject[maxMergeAreaNum];
         heroBuyRandomList = new List<heroArmyAttrib>();
 
         // loadGame must run first: creatLevel and the camera position read the loaded save.
@@ -950,8 +950,7 @@ public class idleHeroGameManager : MonoBehaviour
 
             rabbitRunDistList.Sort();
             rabbitRunDistDic.TryGetValue(rabbitRunDistList[0], out currMonster);
-            // nearestMonstersArray has 15 slots, so areaID must stay below 15; it matches the
-            // default maxMergeAreaNum.
+            // nearestMonstersArray has maxMergeAreaNum slots, so areaID must stay below it.
             nearestMonstersArray[gameStutasData.gameData.heroAreaList[j].areaID] = currMonster.gameObject;
         }        
 
